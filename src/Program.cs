@@ -22,6 +22,8 @@ namespace TerminalHibrida
             {
                 MostrarPrompt();
                 string entrada = Console.ReadLine();
+                // ReadLine returns null at the end of input, which ends the shell.
+                if (entrada == null) break;
 
                 if (string.IsNullOrWhiteSpace(entrada)) continue;
 

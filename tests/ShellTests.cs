@@ -18,8 +18,8 @@ namespace TerminalHibrida.Tests
             (texto.Length - texto.Replace(parte, "").Length) / parte.Length;
 
         // Starts the built shell in carpeta, writes the lines to its standard input and returns
-        // what it printed; every input ends with "exit", so a child still running after the
-        // time limit is killed and fails the test.
+        // what it printed; a child still running after the time limit, when its input has ended,
+        // is killed and fails the test.
         (string salida, string error, int codigo) Ejecutar(params string[] lineas)
         {
             var psi = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "TerminalHibrida.dll")}\"")
@@ -51,6 +51,11 @@ namespace TerminalHibrida.Tests
 
             Assert.Contains("Detectado: Kernel Linux/Unix", salida);
             Assert.EndsWith("Edition\n\n" + Prompt(carpeta) + Prompt(carpeta), salida);
+
+            // At the end of input, without "exit", the shell ends too.
+            var (salidaSinExit, _, codigo) = Ejecutar("echo hola");
+            Assert.Equal(0, codigo);
+            Assert.EndsWith(Prompt(carpeta) + "hola\n" + Prompt(carpeta), salidaSinExit);
         }
 
         [Fact]
