@@ -127,9 +127,9 @@ namespace TerminalHibrida
                 {
 
                     psi.FileName = "/bin/sh";
-                    // The whole line becomes one double-quoted sh -c argument, so embedded double
-                    // quotes are escaped to keep it in one piece.
-                    psi.Arguments = $"-c \"{lineaCompleta.Replace("\"", "\\\"")}\"";
+                    // The whole line is handed to sh -c as one argument, exactly as typed.
+                    psi.ArgumentList.Add("-c");
+                    psi.ArgumentList.Add(lineaCompleta);
                 }
                 else
                 {
