@@ -99,7 +99,8 @@ namespace TerminalHibrida
 
                 // Path.Combine returns nuevaRuta unchanged when it is rooted, so absolute paths
                 // replace the current folder; GetFullPath then collapses ".." and "." segments.
-                string rutaCompleta = Path.GetFullPath(Path.Combine(directorioActual, nuevaRuta));
+                // Quotes around a typed path are not part of the folder name.
+                string rutaCompleta = Path.GetFullPath(Path.Combine(directorioActual, nuevaRuta.Trim('"')));
 
                 if (Directory.Exists(rutaCompleta))
                 {
